@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using FlexFramework.Excel;
 
 namespace Zensator 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using System.Threading.Tasks;
 using System;
 using System.Collections;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zensator.Json;
 
 namespace Zensator.GalriRio
 {

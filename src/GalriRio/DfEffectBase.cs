@@ -103,10 +103,14 @@ namespace Zensator.GalriRio
 
             this._destroy = false;
             this.Play();
+
+            JEventHandler.RegisterEvent<float>("OnChangeTimeScale", this.OnChangeTimeScale);
         }
 
         public virtual void OnDisable()
         {
+            JEventHandler.UnregisterEvent<float>("OnChangeTimeScale", this.OnChangeTimeScale);
+
             this.StopAllCoroutines();
 
             // StopAllCoroutines has already halted the destroy coroutine; clearing the handle

@@ -540,7 +540,7 @@ namespace Zensator.GalriRio
             
         /// <summary>
         /// The tapped bomb is always part of the result. A Shape bomb also takes every block of its
-        /// fruit type anywhere on the board. Horizontal and Vertical bombs add nothing more here.
+        /// fruit type anywhere on the board, a Horizontal bomb its row and a Vertical bomb its column.
         /// </summary>
         public void FindBombBlocks(DfBlock block, List<DfBlock> findBlocks)
         {
@@ -562,7 +562,10 @@ namespace Zensator.GalriRio
                 }
                 break;
             case eBombType.Horizontal:
+                FindHorizontalBlocks (block, findBlocks);
+                break;
             case eBombType.Vertical:
+                FindVerticaBlocks (block, findBlocks);
                 break;
             }
         }

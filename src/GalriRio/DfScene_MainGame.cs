@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 using Zensator;
-using Zensator.Json;
 
 namespace Zensator.GalriRio
 {
