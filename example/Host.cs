@@ -41,12 +41,13 @@ namespace Example
             return null;
         }
 
-        //-- Type: types into the input field named so
+        //-- Type: types into the input field named so (the sign-in popup is opened by scene wiring,
+        //-- not by the game's code, so the field need not be on screen)
         public static string Type(string field, string text)
         {
-            var input = Engine.FindAll<InputField>().FirstOrDefault(f => f.name == field && f.gameObject.activeInHierarchy);
+            var input = Engine.FindAll<InputField>().FirstOrDefault(f => f.name == field);
             if (input == null)
-                return field + " is not on screen";
+                return "no input field " + field;
             input.text = text;
             return null;
         }
@@ -80,7 +81,11 @@ namespace Example
                 popups.Add("FadeInOut");
             sb.AppendLine("popups: " + string.Join(", ", popups));
 
-            foreach (var text in Engine.FindAll<Text>().Where(t => t.gameObject.activeInHierarchy))
+            var board = game.Quiz.Setting.QuestionRoot;
+            bool boardOut = DfQuiz.NSetting.HideHeight <= board.anchoredPosition.y;
+            if (board.gameObject.activeInHierarchy && !boardOut)
+                sb.AppendLine($"quiz board: {(board.anchoredPosition.y <= 0.0f ? "in" : "sliding")}");
+            foreach (var text in Engine.FindAll<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "" && !(boardOut && t.GetComponentsInParent().Contains(board))))
                 sb.AppendLine($"  {text.name}: {text.text.Replace("\n", " / ")}");
 
             var slots = Engine.FindAll<DfBaseObject>().Where(c => c.gameObject.activeInHierarchy && (c is DfMainStageInfo || c is DfSubStageInfo)).ToList();
@@ -96,6 +101,12 @@ namespace Example
                 sb.Append(Board());
             }
             return sb.ToString();
+        }
+
+        static IEnumerable<Transform> GetComponentsInParent(this Component c)
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+                yield return t;
         }
 
         static string slot(DfBaseObject slot)
