@@ -37,7 +37,7 @@ namespace Tests
         public static bool Shown(DfScene_Lobby.ePopupType popup) => Lobby.Setting.Popups[(int)popup].activeInHierarchy;
 
         /// <summary>Signs in as a guest, picks grade, main and sub-stage and presses OK.</summary>
-        public static void StartGame(int grade = 3, int main = 1, int seed = 1)
+        public static void StartGame(int grade = 3, int main = 1, int seed = 1, bool ok = true)
         {
             Start(seed: seed);
             Click("DfScene_Lobby.OnClick_GameStart");
@@ -46,7 +46,8 @@ namespace Tests
             Click("DfScene_Lobby.OnClick_MainStage", main);
             Click("DfScene_Lobby.OnClick_SubStage", 1);
             Host.Wait(2.5f);
-            Click("DfScene_MainGame.OnClick_OK");
+            if (ok)
+                Click("DfScene_MainGame.OnClick_OK");
         }
 
         public static string Text(string name) => Engine.FindAll<UnityEngine.UI.Text>().Single(t => t.name == name && t.gameObject.activeInHierarchy).text;

@@ -83,7 +83,9 @@ namespace Zensator.GalriRio
                 }
             }
 
-            if (null == activeAbnormal)
+            // A reference check: the active power-up's character object is already destroyed,
+            // and a destroyed object would compare equal to null.
+            if (activeAbnormal is null)
             {
                 this._activeAbnormals.Add(abnormal);
 
