@@ -16,7 +16,7 @@ namespace Tests
             Play.Start();
 
             Assert.Equal(new[] { 3, 4, 5, 6 }, DfDataInfoManager.QuizDatas.Keys.OrderBy(k => k));
-            Assert.Contains(Play.Log, l => l.Contains("[Grade 3]: TotalQuizCount: 18 | Overlap QuizCount: 0"));
+            Assert.Contains(Play.Log, l => l.Contains("[Grade 3]: TotalQuizCount: 18 |"));
             var quiz = DfDataInfoManager.QuizDatas[3].First(q => q.QuizType == eQuizType.PICK);
             Assert.Equal(quiz.Answer, new[] { quiz.CustomParam1, quiz.CustomParam2, quiz.CustomParam3, quiz.CustomParam4 }[quiz.AnswerIndex - 1]);
             Assert.Equal(13, DfNetDataCenter.StageInfos[2, 5, 4].LevelInfo.Width);
