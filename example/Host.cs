@@ -36,7 +36,14 @@ namespace Example
             var parameters = method.GetParameters();
             if (parameters.Length > 0 && arg == null)
                 return handler + " takes a number";
-            method.Invoke(target, parameters.Length > 0 ? new object[] { arg.Value } : null);
+            try
+            {
+                method.Invoke(target, parameters.Length > 0 ? new object[] { arg.Value } : null);
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                Debug.LogError(e.InnerException);
+            }
             Engine.Frame(FrameTime);
             return null;
         }

@@ -1,12 +1,12 @@
 namespace Zensator.GalriRio
 {
-    // 별 기록
+    // Star records of a signed-in player
     public class StarDataManager
     {
-        //-- 프로퍼티
+        //-- Properties
         public static StarDataManager Instance { get; } = new StarDataManager();
 
-        //-- 본문
+        //-- Body
         // CheckNewRecord: keeps the higher of the stored and the new star count
         public void CheckNewRecord(int grade, int mainStage, int subStage, int starCount)
         {
