@@ -92,7 +92,7 @@ namespace Example
             bool boardOut = DfQuiz.NSetting.HideHeight <= board.anchoredPosition.y;
             if (board.gameObject.activeInHierarchy && !boardOut)
                 sb.AppendLine($"quiz board: {(board.anchoredPosition.y <= 0.0f ? "in" : "sliding")}");
-            foreach (var text in Engine.FindAll<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "" && !(boardOut && t.GetComponentsInParent().Contains(board))))
+            foreach (var text in Engine.FindAll<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "" && !(boardOut && t.SelfAndParents().Contains(board))))
                 sb.AppendLine($"  {text.name}: {text.text.Replace("\n", " / ")}");
 
             var slots = Engine.FindAll<DfBaseObject>().Where(c => c.gameObject.activeInHierarchy && (c is DfMainStageInfo || c is DfSubStageInfo)).ToList();
@@ -110,7 +110,7 @@ namespace Example
             return sb.ToString();
         }
 
-        static IEnumerable<Transform> GetComponentsInParent(this Component c)
+        static IEnumerable<Transform> SelfAndParents(this Component c)
         {
             for (var t = c.transform; t != null; t = t.parent)
                 yield return t;

@@ -9,7 +9,11 @@ namespace Tests
 {
     public class MainGameTests
     {
-        static string Row(int row) => new string(Enumerable.Range(0, Play.Board().GetLength(1)).Select(c => Play.Board()[row, c]).ToArray());
+        static string Row(int row)
+        {
+            var board = Play.Board();
+            return new string(Enumerable.Range(0, board.GetLength(1)).Select(c => board[row, c]).ToArray());
+        }
 
         [Fact]
         public void GameStart_ClampsGradeBuildsBoardQuizPoolAndOkStartsClock()
@@ -50,7 +54,8 @@ namespace Tests
             Host.Wait(0.6f);
             Assert.DoesNotContain('.', Play.Board().Cast<char>());
 
-            Host.Tap(Play.FindGroup(2).col, Play.FindGroup(2).row);
+            var next = Play.FindGroup(2);
+            Host.Tap(next.col, next.row);
             Assert.Equal(2, info.Combo);
             Assert.Equal("2 콤보", Play.Text("Combo(Clone)"));
             Host.Wait(1.1f);
@@ -91,7 +96,7 @@ namespace Tests
             Assert.Equal(0, Play.Game.StageInfo.Score);
             Host.Tap(4, 7);
             Assert.Equal(300, Play.Game.StageInfo.Score);
-            Assert.Equal("....", string.Concat(Row(5)[4], Row(6)[4], Row(7)[4], '.'));
+            Assert.Equal("...", string.Concat(Row(5)[4], Row(6)[4], Row(7)[4]));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace UnityEngine
 			Time.frameCount++;
 
 			var behaviours = FindAll<MonoBehaviour>().ToList();
-			foreach (var mb in behaviours.Where(Running))
+			foreach (var mb in behaviours)
 			{
 				if (!mb._started && Running(mb))
 				{
