@@ -21,6 +21,11 @@ namespace Example
                     UnityEngine.Random.InitState(int.Parse(args[++i]));
                 else if (args[i] == "--url" && i + 1 < args.Length)
                     Application.absoluteURL = args[++i];
+                else if (args[i] == "--signed-in")
+                {
+                    NetworkManager.isLogin = true;
+                    NetworkManager.isGuestLogin = false;
+                }
             }
 
             GameScene.Build();

@@ -1,6 +1,6 @@
 // Stand-in for the school platform's sign-in and score service (NetworkManager), which is not
-// rebuilt: it signs in as a guest and records and prints what the game reports. Only a test's own
-// call makes a player signed in as other than a guest.
+// rebuilt: it signs in as a guest and records and prints what the game reports. The host's
+// `--signed-in` option stands for the platform's own sign-in of a pupil before the game starts.
 using System.Collections.Generic;
 using UnityEngine;
 
