@@ -51,6 +51,7 @@ namespace Tests
         {
             Play.StartGame();
             var effects = DfEffectManager.Instance;
+            effects.Prefabs.StarGoal.AddComponent<TrailRenderer>();
             var effect = effects.Add<DfEffectBase>(effects.Prefabs.StarGoal);
             Assert.True(effect.gameObject.activeInHierarchy);
             Host.Wait(0.9f);
@@ -60,6 +61,9 @@ namespace Tests
 
             Assert.Same(effect, effects.Add<DfEffectBase>(effects.Prefabs.StarGoal));
             Assert.True(effect.gameObject.activeInHierarchy);
+            Assert.True(effect.GetComponent<TrailRenderer>().emitting);
+            var listed = (Dictionary<string, List<DfEffectBase>>)typeof(DfEffectManager).GetField("_activeEffects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(effects);
+            Assert.Single(listed["StarGoal"]);
             Play.Game.SetTimeScale(0.5f);
             Assert.Equal(0.5f, effect.GetComponent<ParticleSystem>().main.simulationSpeed);
         }

@@ -22,7 +22,7 @@ namespace Tests
             Assert.Equal(13, DfNetDataCenter.StageInfos[2, 5, 4].LevelInfo.Width);
             Assert.Same(Play.Lobby, JScene.Current);
             Assert.True(Play.Lobby.Setting.PostLobby.activeInHierarchy);
-            Assert.Contains("[sound] 18. InGame (loop)", Play.Log);
+            Assert.Contains("[sound] 18. Lobby (loop)", Play.Log);
         }
 
         [Fact]
@@ -36,7 +36,7 @@ namespace Tests
             Assert.Equal("pupil7", DfNetDataCenter.User.UserID);
             Assert.Equal("secret", DfNetDataCenter.User.Password);
             Assert.Equal("00초등학교", DfNetDataCenter.User.SchoolName);
-            Assert.InRange(DfNetDataCenter.User.Grade, 3, 5);
+            Assert.InRange(DfNetDataCenter.User.Grade, 2, 4);
             Assert.Equal((eGrade)DfNetDataCenter.User.Grade, DfNetDataCenter.Grade);
 
             Play.Click("DfScene_Lobby.OnClick_LoginClose");
@@ -136,9 +136,11 @@ namespace Tests
             Play.Click("DfScene_Lobby.OnClick_GameStart");
             Play.Click("DfScene_Lobby.OnClick_GradeSelect", 3);
             Play.Click("DfScene_Lobby.OnClick_LobbyButton", 1);
+            DfNetDataCenter.StageInfos[2, 1, 0].StarCount = 2;
             Play.Click("DfScene_Lobby.OnClick_MainStage", 2);
             Assert.Equal(eMainStage.Stage2, DfNetDataCenter.MainStage);
             Assert.True(Play.Shown(P.SubStageSelect));
+            Assert.Contains("SubStage1 **-", Host.Show());
             Play.Click("DfScene_Lobby.OnClick_SubStageSelectClose");
             Assert.True(Play.Shown(P.MainStageSelect));
             Play.Click("DfScene_Lobby.OnClick_MainStage", 2);

@@ -21,6 +21,7 @@ namespace Tests
             Play.StartGame(grade: 1, main: 1, ok: false);
 
             Assert.Equal(eGrade.Es3, DfNetDataCenter.Grade);
+            Assert.Contains("[sound] 18. InGame (loop)", Play.Log);
             var board = Play.Board().Cast<char>().ToList();
             Assert.Equal(36, board.Count);
             Assert.Equal(3, board.Count(c => c == '#'));
@@ -79,6 +80,10 @@ namespace Tests
             Assert.False(Play.Game.Setting.Popup_RegenerateBlock.activeSelf);
             Assert.Equal(1.0f, DfScene_MainGame.TimeScale);
             Assert.True(Play.Game.Level.IsValidBlocks());
+
+            DfNetDataCenter.GetCurrentLevelInfo().MinDestroyCount = 37;
+            Play.Game.Level.RegenerateBlocks(0.0f);
+            Assert.Contains(Play.Log, l => l.Contains("regenerateBlocks - is not valid blocks!!"));
         }
 
         [Fact]
@@ -287,6 +292,13 @@ namespace Tests
             int width = DfNetDataCenter.GetCurrentLevelInfo().Width;
             Host.Tap(bomb.Index % width, bomb.Index / width);
             Assert.Equal("......", Row(bomb.Index / width));
+
+            DfTalkManager.Instance.AddCharacter(eCharacter.Character1);
+            Host.Wait(1.8f);
+            DfTalkManager.Instance.AddCharacter(eCharacter.Character1);
+            Host.Wait(0.4f);
+            Assert.Equal(0.0f, DfScene_MainGame.TimeScale);
+            Assert.True(DfTalkManager.Instance.Setting.TextFrameImage.color.a > 0.5f);
         }
 
         [Fact]
@@ -303,6 +315,16 @@ namespace Tests
             Assert.Equal(6.0f, Play.Game.StageInfo.ScoreRate);
             Host.Wait(1.2f);
             Assert.Equal(1.0f, Play.Game.StageInfo.ScoreRate);
+
+            DfTalkManager.Instance.AddCharacter(eCharacter.Character2);
+            Host.Wait(2.5f);
+            while (DfScene_MainGame.TimerTimeScale == 0.0f)
+                Engine.Frame(Host.FrameTime);
+            var late = Object.Instantiate(DfTalkManager.Instance.Setting.CharacterPrefabs[1]).GetComponent<DfCharacterData>().Abnormal;
+            JEventHandler.ExecuteEvent("OnActiveAbnormal", late);
+            Assert.Equal(0.0f, DfScene_MainGame.TimerTimeScale);
+            Host.Wait(5.2f);
+            Assert.Equal(1.0f, DfScene_MainGame.TimerTimeScale);
         }
 
         [Fact]

@@ -74,9 +74,10 @@ namespace Zensator.GalriRio
         public void OnActiveAbnormal(DfAbnormal abnormal)
         {
             DfAbnormal activeAbnormal = null;
+            // An expired entry still waiting for its deferred removal is not merged into.
             foreach (var check in this._activeAbnormals)
             {
-                if (check.abnormalType == abnormal.abnormalType)
+                if (check.abnormalType == abnormal.abnormalType && !this._removeAbnormals.Contains(check))
                 {
                     activeAbnormal = check;
                     break;

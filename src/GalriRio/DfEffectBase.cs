@@ -205,14 +205,14 @@ namespace Zensator.GalriRio
             if(null == this._particle_systems)
                 return;
 
-            foreach(var ps in this._particle_systems)
+            for(int i = 0; i < this._particle_systems.Length; ++i)
             {
+                var ps = this._particle_systems[i];
                 if(null != ps)
                 {
                     var main           = ps.main;
-                    // Sets the raw time scale and does not multiply by the speed saved in Awake,
-                    // unlike Play.
-                    main.simulationSpeed = time_scale;
+                    // Keeps the speed saved in Awake relative to the new scale, as Play does.
+                    main.simulationSpeed = this._origin_ps_simulate_speed[i] * time_scale;
                 }
             }
         }
@@ -251,6 +251,12 @@ namespace Zensator.GalriRio
                 for(int i = 0, count = this._lights.Length; i < count; ++i)
                     this._lights[i].enabled = true;
             }
+
+            if(null != this._trail_renderers)
+            {
+                for(int i = 0, count = this._trail_renderers.Length; i < count; ++i)
+                    this._trail_renderers[i].emitting = true;
+            }
         }
 
         public virtual void Pause()
@@ -275,7 +281,7 @@ namespace Zensator.GalriRio
 
         public virtual void Continue()
         {
-            // Resume restores authored speeds without applying TimeScale, unlike Play.
+            // Resume restores authored speeds scaled by TimeScale, as Play does.
             this._pause = false;
 
             if(null != this._particle_systems)
@@ -290,7 +296,7 @@ namespace Zensator.GalriRio
             if(null != this._animators)
             {
                 for(int i = 0, count = this._animators.Length; i < count; ++i)
-                    this._animators[i].speed = this._origin_anim_speeds[i];
+                    this._animators[i].speed = this._origin_anim_speeds[i] * DfEffectManager.TimeScale;
             }
         }
 

@@ -93,11 +93,12 @@ namespace Zensator.GalriRio
             }
 
             // Active list feeds DestroyAll; entries are never removed on Remove, only when
-            // DestroyAll clears the table.
+            // DestroyAll clears the table, so a reused effect is listed once.
             if(!this._activeEffects.TryGetValue(prefab.name, out List<DfEffectBase> activePool))
                 this._activeEffects.Add(prefab.name, activePool = new List<DfEffectBase>());
 
-            activePool.Add(effect);
+            if(!activePool.Contains(effect))
+                activePool.Add(effect);
 
             return effect;
         }

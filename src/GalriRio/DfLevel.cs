@@ -257,7 +257,7 @@ namespace Zensator.GalriRio
         /// Rebuilds the whole board with the same stone and fruit rules as createBlocks. It reuses
         /// the existing block object in each slot and creates one only where the slot is empty.
         /// </summary>
-        private void regenerateBlocks()
+        private void regenerateBlocks(int cnt = 0)
         {
             _fruitTypes.Clear();
 
@@ -341,18 +341,16 @@ namespace Zensator.GalriRio
                 }
             }
 
-            int cnt = 0;
-
-            // Each further attempt calls this method again, so retries are nested inside the
-            // current call.
-            while (!IsValidBlocks())
+            // Each further attempt calls this method again with the tries so far, so retries
+            // nest at most about 100 deep.
+            if (!IsValidBlocks())
             {
                 if (100 < cnt++)
                 {
                     Debug.LogError("DfLevel::regenerateBlocks - is not valid blocks!!");
-                    break;
+                    return;
                 }
-                regenerateBlocks();
+                regenerateBlocks(cnt);
             }
         }
         #endregion /*END [CREATE]*/

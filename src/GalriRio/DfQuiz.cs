@@ -166,9 +166,8 @@ namespace Zensator.GalriRio
                     {
                         rate = 1.0f;
                         _useScroll = false;
-                        // Setting _isSelect after sliding out as well means a click can still pass
-                        // the guard in OnClick_Answer while the board is hidden.
-                        _isSelect = true;
+                        // Answers stay closed while the board is hidden.
+                        _isSelect = false;
                     }
 
                     Vector2 pos = Setting.QuestionRoot.anchoredPosition;

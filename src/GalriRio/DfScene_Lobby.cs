@@ -30,7 +30,7 @@ namespace Zensator.GalriRio
         public override void OnEnable()
         {
             // The BGM starts before base.OnEnable and before any popup state is set up.
-            JSoundManager.Instance.PlayBGM("18. InGame");
+            JSoundManager.Instance.PlayBGM("18. Lobby");
             base.OnEnable();
             // The main game's popups are hidden first, then the lobby's own root is shown with
             // every popup off, and the login fields are cleared.
@@ -108,8 +108,9 @@ namespace Zensator.GalriRio
 
             // 로그인 Error가 났을 때를 대비하여 슬롯 진입 값을 임시테스트로 세팅
             DfNetDataCenter.User.SchoolName = "00초등학교";
-            // Random.Range with int arguments excludes the upper bound, so this yields 3, 4 or 5.
-            DfNetDataCenter.User.Grade = Random.Range(3, 6);           //랜덤 항목 - 3학년 부터 5학년
+            // Random.Range with int arguments excludes the upper bound, so this yields 2, 3 or 4,
+            // the 0-based grades 3 to 5.
+            DfNetDataCenter.User.Grade = Random.Range(2, 5);           //랜덤 항목 - 3학년 부터 5학년
             // The grade enum is assigned directly from the user grade number, with no shift.
             DfNetDataCenter.Grade = (eGrade)DfNetDataCenter.User.Grade;
 
@@ -248,6 +249,10 @@ namespace Zensator.GalriRio
                 return;
 
             DfNetDataCenter.MainStage = (eMainStage)(idx - 1);
+            for (int i = 0; i < 5; i++)
+            {
+                SubStage.StageInfos[i].InitInfo(DfNetDataCenter.StageInfos[(int)DfNetDataCenter.Grade, (int)DfNetDataCenter.MainStage, i]);
+            }
             Setting.ActivePopup(ePopupType.SubStageSelect);
         }
 

@@ -44,7 +44,7 @@ namespace Zensator.GalriRio
         {
             // Unity's global time scale is restored to 1, while the game's own TimeScale is set to
             // 0. Play stays frozen until OnClick_OK closes the start popup.
-            JSoundManager.Instance.PlayBGM("18. Lobby");
+            JSoundManager.Instance.PlayBGM("18. InGame");
 
             // 타임 스케일 초기화
             Time.timeScale = 1;

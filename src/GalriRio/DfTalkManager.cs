@@ -71,8 +71,10 @@ namespace Zensator.GalriRio
                 var charImage = characterData.CharacterImage;
                 var dot = DOTween.Sequence();
 
-                if (Setting.TextFrameImage.gameObject.activeSelf == false)
+                // A frame still fading out (_isExit) fades back in for the new character.
+                if (Setting.TextFrameImage.gameObject.activeSelf == false || _isExit)
                 {
+                    _isExit = false;
                     Setting.TextFrameImage.gameObject.SetActive(true);
                     dot.Join(Setting.TextFrameImage.DOFade(0.9f, 0.5f))
                         .Join(Setting.TalkText.DOFade(1.0f, 0.5f));
@@ -98,8 +100,12 @@ namespace Zensator.GalriRio
                         float moveX2 = Screen.width * -characterData.MoveRate.x;
                         if ((_characterDatas.Count == 0) && Setting.TextFrameImage.gameObject.activeSelf)
                         {
+                            _isExit = true;
                             var fade = Setting.TextFrameImage.DOFade(0.0f, 0.5f).OnComplete(() =>
                             {
+                                if (!_isExit)
+                                    return;
+                                _isExit = false;
                                 Setting.TextFrameImage.gameObject.SetActive(false);
                                 DfScene_MainGame.TimeScale = 1.0f;
                             });

@@ -4,8 +4,8 @@ namespace Zensator.GalriRio
 {
 	public class DfBase : MonoBehaviour
 	{
-		public const string LobbyBGMName = "18. InGame";
-		public const string InGameBGMName = "18. Lobby";
+		public const string LobbyBGMName = "18. Lobby";
+		public const string InGameBGMName = "18. InGame";
 		public const string ButtonSound1 = "ButtonClick3";
 		public const string CorrectAnswerSound1 = "18. CorrectAnswer";
 		public const string WrongAnswerSound1 = "18. WrongAnswer";
