@@ -19,7 +19,7 @@ namespace Zensator.GalriRio
 
         //-- 필드
         private eBlockType                      _blockType = eBlockType.None;
-        private eFruitType                      _fruitShape = eFruitType.None;
+        private eFruitType                      _fruitType = eFruitType.None;
         private eBombType                       _bombType = eBombType.None;
         private eStoneType                      _stoneType = eStoneType.None;
 
@@ -28,7 +28,7 @@ namespace Zensator.GalriRio
         //-- 프로퍼티
         public int                              Index { get; set; } = -1;
         public eBlockType                       BlockType { get => _blockType; set => _blockType = value; }
-        public eFruitType                       FruitType { get => _fruitShape; set => _fruitShape = value; }
+        public eFruitType                       FruitType { get => _fruitType; set => _fruitType = value; }
         public eBombType                        BombType { get => _bombType; set => _bombType = value; }
         public eStoneType                       StoneType { get => _stoneType; set => _stoneType = value; }
         public bool                             IsStoneBlock { get => eBlockType.Stone == BlockType; }

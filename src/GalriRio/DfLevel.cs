@@ -563,7 +563,7 @@ namespace Zensator.GalriRio
                 FindHorizontalBlocks (block, findBlocks);
                 break;
             case eBombType.Vertical:
-                FindVerticaBlocks (block, findBlocks);
+                FindVerticalBlocks (block, findBlocks);
                 break;
             }
         }
@@ -603,7 +603,7 @@ namespace Zensator.GalriRio
             }
         }
 
-        public void FindVerticaBlocks(DfBlock block, List<DfBlock> findBlocks)
+        public void FindVerticalBlocks(DfBlock block, List<DfBlock> findBlocks)
         {
             if (!findBlocks.Contains (block)) {
                 findBlocks.Add (block);

@@ -238,7 +238,7 @@ namespace Zensator.GalriRio
             }
         }
 
-        // OnClick_MainStageSelect
+        // OnClick_MainStage
         public void OnClick_MainStage(int idx)
         {
             JEventHandler.ExecuteEvent<string>("OnClickButton", "MainStage [" + idx + "]");

@@ -142,7 +142,7 @@ namespace Zensator.GalriRio
             }
 
             Transform root = null;
-            float moveExg = 1.0f;
+            float moveDirection = 1.0f;
             if (Setting.Root[0].childCount == 0)
             {
                 root = Setting.Root[0];
@@ -150,12 +150,12 @@ namespace Zensator.GalriRio
             else
             {
                 root = Setting.Root[2];
-                moveExg = -1.0f;
+                moveDirection = -1.0f;
             }
 
             var obj = Instantiate(template, root);
             Vector3 scale = obj.transform.localScale;
-            scale.x *= moveExg;
+            scale.x *= moveDirection;
             obj.transform.localScale = scale;
 
             var charData = obj.GetComponent<DfCharacterData>();
@@ -166,7 +166,7 @@ namespace Zensator.GalriRio
                 return;
             }
 
-            charData.MoveRate *= moveExg;
+            charData.MoveRate *= moveDirection;
             charData.CharacterImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 
             _characterDatas.Enqueue(charData);
