@@ -128,9 +128,8 @@ namespace Zensator.GalriRio
                     // random block.
                     if (active)
                     {
-                        var bombType = (int)abnormal.Param[0];
                         var block = Scene_MainGame.Level.FindRandomBlock();
-                        Scene_MainGame.Level.ChangeBlockTypeToBomb(block, (eBombType)bombType);
+                        Scene_MainGame.Level.ChangeBlockTypeToBomb(block, (eBombType)abnormal.Param[0]);
                     }
 
                     break;

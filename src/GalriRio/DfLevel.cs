@@ -467,8 +467,7 @@ namespace Zensator.GalriRio
 
                             _blocks [idx] = null;
 
-                            float pos = _bgBlocks[setIndex].transform.position.y;
-                            block.transform.DOMoveY (pos, 0.35f).SetEase (Ease.InQuad).onComplete+= () => {
+                            block.transform.DOMoveY (_bgBlocks[setIndex].transform.position.y, 0.35f).SetEase (Ease.InQuad).onComplete+= () => {
                                 block.Setting.Animator.SetTrigger("Falling");
                             };
                         }
@@ -524,8 +523,7 @@ namespace Zensator.GalriRio
 
                             var block = createBlock (blockData);
 
-                            float poss = _bgBlocks [idx].transform.position.y;
-                            block.transform.DOMoveY (poss, 0.35f).SetEase (Ease.InQuad).onComplete+= () => {
+                            block.transform.DOMoveY (_bgBlocks [idx].transform.position.y, 0.35f).SetEase (Ease.InQuad).onComplete+= () => {
                                 block.Setting.Animator.SetTrigger("Falling");
                             };
                             _blocks[idx] = block;

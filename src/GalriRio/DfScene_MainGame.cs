@@ -61,9 +61,9 @@ namespace Zensator.GalriRio
             StageInfo.Init(true);
 
             // Grade is clamped to Es3..Es6 before Level.Init, which reads it to build the level.
-            if ((int)DfNetDataCenter.Grade < (int)eGrade.Es3)
+            if (DfNetDataCenter.Grade < eGrade.Es3)
                 DfNetDataCenter.Grade = eGrade.Es3;
-            else if ((int)eGrade.Es6 < (int)DfNetDataCenter.Grade)
+            else if (eGrade.Es6 < DfNetDataCenter.Grade)
                 DfNetDataCenter.Grade = eGrade.Es6;
 
             Level.Init();

@@ -96,7 +96,6 @@ namespace Zensator.GalriRio
                         // open if more are queued.
                         _canEnter = true;
                         var dot2 = DOTween.Sequence();
-                        var charImage2 = characterData.CharacterImage;
                         float moveX2 = Screen.width * -characterData.MoveRate.x;
                         if ((_characterDatas.Count == 0) && Setting.TextFrameImage.gameObject.activeSelf)
                         {
@@ -114,8 +113,8 @@ namespace Zensator.GalriRio
                             dot2.Join(Setting.TalkText.DOFade(0.0f, 0.5f));
                         }
 
-                        dot2.Join(charImage2.DOFade(0.0f, 0.75f))
-                            .Join(charImage2.rectTransform.DOAnchorPosX(moveX2, 0.75f))
+                        dot2.Join(charImage.DOFade(0.0f, 0.75f))
+                            .Join(charImage.rectTransform.DOAnchorPosX(moveX2, 0.75f))
                             .OnComplete(() =>
                             {
                                 Destroy(characterData.gameObject);
