@@ -18,7 +18,7 @@ namespace Zensator.GalriRio
         [Serializable]
         public class NObjectRoot
         {
-            public Transform[] DestroyRoots = new Transform[6];
+            public Transform[] DestroyRoots = new Transform[(int)eFruitType.Count];
         }
 
         [Serializable]
@@ -26,7 +26,7 @@ namespace Zensator.GalriRio
         {
             public GameObject   StarGoal;
 
-            public GameObject[] DestroyBlocks = new GameObject[6];
+            public GameObject[] DestroyBlocks = new GameObject[(int)eFruitType.Count];
         }
 
         [Serializable]

@@ -96,7 +96,7 @@ namespace Zensator.GalriRio
                     block.transform.position = new Vector2(x * (_backBlockSize.x + Spacing.x), -y * (_backBlockSize.y + Spacing.y));
                     // Background cells draw at order 2, and blocks draw at 3 or more, so fruit
                     // always draws over its cell.
-                    block.GetComponent<SpriteRenderer>().sortingOrder = 2;
+                    block.GetComponent<SpriteRenderer>().sortingOrder = DfBase.BlockBGSortingOrder;
                     _bgBlocks.Add(block);
                 }
             }
@@ -209,7 +209,7 @@ namespace Zensator.GalriRio
                     blockData.Position = _bgBlocks[idx].transform.position;
                     // Higher rows get a higher sorting order, so a block sits over the one below
                     // it. With Height 8, row 0 gets 11 and row 7 gets 4.
-                    blockData.SortingOrder = 3 + _levelInfo.Height - y;
+                    blockData.SortingOrder = DfBase.BlockMainSortingOrder + _levelInfo.Height - y;
                     blockData.Index = idx;
 
                     DfBlock block = createBlock (blockData);
@@ -325,7 +325,7 @@ namespace Zensator.GalriRio
                     }
 
                     blockData.Position = _bgBlocks[idx].transform.position;
-                    blockData.SortingOrder = 3 + _levelInfo.Height - y;
+                    blockData.SortingOrder = DfBase.BlockMainSortingOrder + _levelInfo.Height - y;
                     blockData.Index = idx;
 
                     // Slots can be null right after a clear, so a new block is created there
@@ -493,7 +493,7 @@ namespace Zensator.GalriRio
                         int idx = i + h * _levelInfo.Width;
 
                         if (null != _blocks [idx]) {
-                            _blocks [idx].SpriteRenderer.sortingOrder = 3 + _levelInfo.Height - h;
+                            _blocks [idx].SpriteRenderer.sortingOrder = DfBase.BlockMainSortingOrder + _levelInfo.Height - h;
                         } else {
                             //pos
                             Vector3 pos = _bgBlocks [idx].transform.position;
@@ -518,7 +518,7 @@ namespace Zensator.GalriRio
                                 blockData.FruitType = _fruitTypes [Random.Range (0, _fruitTypes.Count)];
                             }
                             blockData.Position = pos;
-                            blockData.SortingOrder = 3 + _levelInfo.Height - h;
+                            blockData.SortingOrder = DfBase.BlockMainSortingOrder + _levelInfo.Height - h;
                             blockData.Index = idx;
 
                             var block = createBlock (blockData);

@@ -60,7 +60,7 @@ namespace Zensator.GalriRio
             // SE
             JEventHandler.ExecuteEvent<string>("OnClickButton", "Exit");
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < (int)eSubStage.Max; i++)
             {
                 Scene_Lobby.SubStage.StageInfos[i].InitInfo(DfNetDataCenter.StageInfos[(int)DfNetDataCenter.Grade,
                     (int)DfNetDataCenter.MainStage, i]);

@@ -41,7 +41,7 @@ namespace Zensator.GalriRio
             public Sprite    StarOnSprite;
             public Sprite    StarOffSprite;
 
-            public Sprite[]  FruitSprites = new Sprite[6];
+            public Sprite[]  FruitSprites = new Sprite[(int)eFruitType.Count];
             public Sprite[]  BombSpirtes  = new Sprite[3];
             public Sprite[]  StoneSprites = new Sprite[1];
         }

@@ -162,11 +162,11 @@ namespace Zensator.GalriRio
                 case 1:
                     // There are 6 main stages, each summarised from its 5 sub-stages for the
                     // current grade.
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < (int)eMainStage.Max; i++)
                     {
                         bool isLock = false;
                         int  totalStarCount = 0;
-                        for (int j = 0; j < 5; j++)
+                        for (int j = 0; j < (int)eSubStage.Max; j++)
                         {
                             DfNetData_StageInfo stageInfo = DfNetDataCenter.StageInfos[(int)DfNetDataCenter.Grade, i, j];
 
@@ -222,9 +222,9 @@ namespace Zensator.GalriRio
             DfNetDataCenter.Grade = (eGrade)(grade - 1);
             // If a main stage is already known, for example from the URL in Start, selection skips
             // straight to the sub-stages. Otherwise it returns to the lobby menu.
-            if (-1 < (int)DfNetDataCenter.MainStage && (int)DfNetDataCenter.MainStage < (int)eMainStage.Max)
+            if (eMainStage.None < DfNetDataCenter.MainStage && DfNetDataCenter.MainStage < eMainStage.Max)
             {
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < (int)eSubStage.Max; i++)
                 {
                     // Each sub-stage slot is filled from the chosen grade and main stage before
                     // the popup is shown.
@@ -249,7 +249,7 @@ namespace Zensator.GalriRio
                 return;
 
             DfNetDataCenter.MainStage = (eMainStage)(idx - 1);
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < (int)eSubStage.Max; i++)
             {
                 SubStage.StageInfos[i].InitInfo(DfNetDataCenter.StageInfos[(int)DfNetDataCenter.Grade, (int)DfNetDataCenter.MainStage, i]);
             }

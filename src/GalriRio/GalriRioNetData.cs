@@ -59,11 +59,11 @@ namespace Zensator.GalriRio
         /// </summary>
         public static void GuestLogin()
         {
-            for (eGrade grade = eGrade.Es1; (int)grade < 6; ++grade)
+            for (eGrade grade = eGrade.Es1; grade < eGrade.Max; ++grade)
             {
-                for (eMainStage mainStage = eMainStage.Stage1; (int)mainStage < 6; ++mainStage)
+                for (eMainStage mainStage = eMainStage.Stage1; mainStage < eMainStage.Max; ++mainStage)
                 {
-                    for (eSubStage subStage = eSubStage.Stage1; (int)subStage < 5; ++subStage)
+                    for (eSubStage subStage = eSubStage.Stage1; subStage < eSubStage.Max; ++subStage)
 					{
 						StageInfos[(int)grade, (int)mainStage, (int)subStage]
 							= new DfNetData_StageInfo() { IsLock = false, MainStage = (int)mainStage, SubStage = (int)subStage, StarCount = 0 };
@@ -85,7 +85,7 @@ namespace Zensator.GalriRio
 
         private static void initLevelInfos()
         {
-            for (eMainStage mainStage = eMainStage.Stage1; (int)mainStage < 6; ++mainStage)
+            for (eMainStage mainStage = eMainStage.Stage1; mainStage < eMainStage.Max; ++mainStage)
             {
                 // One instance per main stage is shared by every grade and sub stage that gets it,
                 // so changing one changes them all.
@@ -152,9 +152,9 @@ namespace Zensator.GalriRio
                 }
 
                 // Only grades from Es3 up get level info, so lower grades keep a null LevelInfo.
-                for (eGrade grade = eGrade.Es3; (int)grade < 6; ++grade)
+                for (eGrade grade = eGrade.Es3; grade < eGrade.Max; ++grade)
                 {
-                    for (eSubStage subStage = eSubStage.Stage1; (int)subStage < 5; ++subStage)
+                    for (eSubStage subStage = eSubStage.Stage1; subStage < eSubStage.Max; ++subStage)
                     {
                         StageInfos[(int)grade, (int)mainStage, (int)subStage].LevelInfo = levelInfo;
                     }
@@ -179,7 +179,7 @@ namespace Zensator.GalriRio
         /// <summary>
         /// Indexed as [grade, main stage, sub stage].
         /// </summary>
-        public static DfNetData_StageInfo[,,]	StageInfos			= new DfNetData_StageInfo[6, 6, 5];
+        public static DfNetData_StageInfo[,,]	StageInfos			= new DfNetData_StageInfo[(int)eGrade.Max, (int)eMainStage.Max, (int)eSubStage.Max];
 		public static eGrade                    Grade;
 		public static eMainStage                MainStage;
 		public static eSubStage                 SubStage;
